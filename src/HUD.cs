@@ -111,7 +111,7 @@ namespace TestChamber
                     sb.DrawString(level.GamePlayScreen.FontMedium, level.DisplayName, new Vector2(1180 - stringSize.X, 600), Color.Black);
 
                     // lives and score
-                    if (GlobalShare.GameType != GameTypes.Boost)
+                    if (GlobalShare.GameType != GameType.Boost)
                     {
                         // Boost mode has no lives or score, so this block is drawn only in other
                         // game types.
@@ -209,7 +209,7 @@ namespace TestChamber
             if (level.WonGame) sb.DrawString(level.GamePlayScreen.FontMedium, "thanks for playing!", new Vector2(570, 450), Color.Black, 0, Vector2.Zero, .8f, SpriteEffects.None, 1);
 
             // As in Draw, no score is shown in Boost mode.
-            if (GlobalShare.GameType != GameTypes.Boost)
+            if (GlobalShare.GameType != GameType.Boost)
             {
                 sb.DrawString(level.GamePlayScreen.FontMedium, finalScore, new Vector2(510, 370), Color.Black);
                 sb.DrawString(level.GamePlayScreen.FontMedium, player.ScoreString, new Vector2(820, 370), ColorHelper.DarkBlue);

@@ -11,7 +11,6 @@ using System.Xml;
 using TestChamber.Levels;
 using TestChamber.Graphics;
 
-using FarseerGames.FarseerPhysics.Interfaces;
 using FarseerGames.FarseerPhysics.Collisions;
 using FarseerGames.FarseerPhysics.Factories;
 

@@ -5,7 +5,6 @@ using System.Text;
 using System.Net;
 using System.Text.RegularExpressions;
 using TestChamber.Levels;
-using TestChamber.GamePlay;
 using FarseerGames.FarseerPhysics;
 
 namespace TestChamber
@@ -87,7 +86,7 @@ namespace TestChamber
                 }
             }
 
-            return new HighScoreData(InfoArray, SortArray);
+            return new HighScoreData(NameArray, SortArray);
         }
 
         private static string hashString(string _value)

@@ -8,7 +8,7 @@ using TestChamber;
 namespace TestChamber.GameStateManagement
 {
     /// <summary>
-    /// Company splash shown for TotalWaitTime seconds, then replaced by the main menu.
+    /// Company splash shown for TotalWaitTime seconds, then replaced by the Press Start screen.
     /// </summary>
     class SplashScreen : GameScreen
     {
@@ -60,7 +60,7 @@ namespace TestChamber.GameStateManagement
             {
                 ScreenManager.RemoveScreen(this);
 
-                ScreenManager.AddScreen(new MainMenuScreen(), GlobalShare.ControllingPlayer);
+                ScreenManager.AddScreen(new ChooseIndexScreen(Content), GlobalShare.ControllingPlayer);
             }
 
             base.Update(gameTime, otherScreenHasFocus, coveredByOtherScreen);

@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Media;
 using FarseerGames.FarseerPhysics;
 using FarseerGames.FarseerPhysics.Factories;
 using TestChamber.GameObjects;
-using TestChamber.Extensions;
 using TestChamber.GameStateManagement;
 using TestChamber.Graphics;
 
@@ -70,7 +69,7 @@ namespace TestChamber.Levels
             Content = new ContentManager(gamePlayScreen.ScreenManager.Game.Services, "Content");
             ScoreScreen = new ScoreScreen(this);
             PhysicsSim = new PhysicsSimulator(Vector2.Zero);
-            Player = new Player();
+            Player = new Player(this);
             EntityManager = new EntityManager(this);
         }
 
@@ -200,6 +199,8 @@ namespace TestChamber.Levels
                     if (GlobalShare.GameType != GameType.Kids)
                     {
                         NameInputScreen newScreen = new NameInputScreen(Player.Score, DisplayName);
+                        if (Highscores.IsNewHighScore(Player.Score))
+                            GlobalShare.ScreenManager.AddScreen(new NewHighScoreScreen(Player.Score), GlobalShare.ControllingPlayer);
                         GlobalShare.ScreenManager.AddScreen(newScreen, GlobalShare.ControllingPlayer);
                     }
 

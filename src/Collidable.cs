@@ -1,0 +1,31 @@
+using Microsoft.Xna.Framework;
+using FarseerGames.FarseerPhysics;
+using FarseerGames.FarseerPhysics.Collisions;
+using FarseerGames.FarseerPhysics.Dynamics;
+using FarseerGames.FarseerPhysics.Factories;
+
+namespace TestChamber
+{
+    /// <summary>
+    /// A static wall. Its geom's Tag is the Collidable, so projectiles can tell walls apart.
+    /// </summary>
+    public class Collidable
+    {
+        /// <summary>
+        /// The current chamber's simulator, set by EntityManager before the walls are loaded.
+        /// </summary>
+        public static PhysicsSimulator Simulator;
+
+        public Body Body;
+        public Geom Geom;
+
+        public void SetRectangle(Vector2 position, float width, float height)
+        {
+            Body = BodyFactory.Instance.CreateRectangleBody(Simulator, width, height, 1f);
+            Body.IsStatic = true;
+            Body.Position = position;
+            Geom = GeomFactory.Instance.CreateRectangleGeom(Simulator, Body, width, height);
+            Geom.Tag = this;
+        }
+    }
+}

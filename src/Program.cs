@@ -1,0 +1,11 @@
+namespace TestChamber
+{
+    static class Program
+    {
+        static void Main()
+        {
+            using var game = new TestChamberGame();
+            game.Run();
+        }
+    }
+}

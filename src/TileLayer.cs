@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace TestChamber
+{
+    public class TileLayer : Layer
+    {
+        public int TileWidth;
+        public int TileHeight;
+        public List<Tile> Tiles = new List<Tile>();
+
+        public TileLayer(string name, int tileWidth, int tileHeight)
+        {
+            Name = name;
+            TileWidth = tileWidth;
+            TileHeight = tileHeight;
+        }
+
+        public override void Draw(SpriteBatch sb)
+        {
+            foreach (Tile tile in Tiles)
+                tile.Draw(sb);
+        }
+    }
+}
