@@ -281,7 +281,7 @@ namespace TestChamber.Tests
         /// <summary>Runs the body against the given 20 scores (none: no table), then puts the old file back.</summary>
         static void WithTable(int[] scores, Action body)
         {
-            var game = Instance;
+            _ = Instance;
             string file = Path.Combine(SaveRoot, GlobalShare.containerName, GlobalShare.fileName_highscores);
             byte[] old = File.Exists(file) ? File.ReadAllBytes(file) : null;
             GameType mode = GlobalShare.GameType;
@@ -364,7 +364,7 @@ namespace TestChamber.Tests
         [Fact]
         public void OnlineScoresComeBackAsNamesAndScoresByRank()
         {
-            var game = Instance;
+            _ = Instance;
             string mode = "rules" + Guid.NewGuid().ToString("N");
             Assert.Equal("OK", OnlineLeaderboards.sendScore(mode, "ann", "Chamber 03", 300));
             OnlineLeaderboards.sendScore(mode, "bob", "Chamber 07", 700);
