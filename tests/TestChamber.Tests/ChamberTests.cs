@@ -138,6 +138,17 @@ namespace TestChamber.Tests
         }
 
         [Fact]
+        public void WallGunShotKillsThePlayerInItsLine()
+        {
+            Level level = Start(GameType.Casual, 5);
+            Press(Keys.Space);
+            level.Player.body.Position = new Vector2(640, 300);
+            Seconds(2.5);
+            Assert.Equal(LevelState.Dead, level.State);
+            Assert.Equal(3, level.Player.Lives);
+        }
+
+        [Fact]
         public void RunningOutOfTimeKillsAndNoLivesLeftEndsTheGame()
         {
             Level level = Start(GameType.Hardcore);
