@@ -12,7 +12,6 @@ namespace TestChamber
     public class EntityManager
     {
         Level level;
-        List<Collidable> collidables;
         List<Projectile> projectiles = new List<Projectile>();
 
         public List<IDrawer> Drawables = new List<IDrawer>();
@@ -34,7 +33,7 @@ namespace TestChamber
             projectiles.Clear();
 
             Collidable.Simulator = level.PhysicsSim;
-            collidables = Loader.LoadCollidables(level);
+            Loader.LoadCollidables(level);
             Loader.LoadObstacles(level);
         }
 

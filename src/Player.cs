@@ -123,10 +123,12 @@ namespace TestChamber.GameObjects
                 path.Add(body.Position);
                 if (path.Count > maxPathPoints) path.RemoveAt(0);
             }
-
-            UpdateStrings();
         }
 
+        /// <summary>
+        /// Called where Lives can change (and at each chamber's start, after the tally), not every
+        /// frame, so play makes no garbage strings.
+        /// </summary>
         void UpdateStrings()
         {
             // The HUD draws the "x" before the count itself.
@@ -143,6 +145,7 @@ namespace TestChamber.GameObjects
             State = PlayerState.Dead;
             level.State = LevelState.Dead;
             if (GlobalShare.GameType == GameType.Standard || GlobalShare.GameType == GameType.Hardcore) Lives -= 1;
+            UpdateStrings();
             body.LinearVelocity = Vector2.Zero;
         }
 
