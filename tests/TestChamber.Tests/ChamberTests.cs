@@ -41,7 +41,7 @@ namespace TestChamber.Tests
             Release(key);
         }
 
-        [Fact]
+        [GameFact]
         public void ChamberLoadsFadesInAndStartsOnBoost()
         {
             GlobalShare.BackgroundSelection = 3;
@@ -64,7 +64,7 @@ namespace TestChamber.Tests
             Assert.Equal("3", level.Player.LivesString);
         }
 
-        [Fact]
+        [GameFact]
         public void OrbsAddTimeAndTheEndPadLeadsThroughTheTallyToTheNextChamber()
         {
             Level level = Start(GameType.Standard);
@@ -85,7 +85,7 @@ namespace TestChamber.Tests
             Assert.Equal(LevelState.Waiting, level.State);
         }
 
-        [Fact]
+        [GameFact]
         public void TheLastChamberWinsTheGame()
         {
             Level level = Start(GameType.Standard, 47);
@@ -98,7 +98,7 @@ namespace TestChamber.Tests
             Assert.True(level.WonGame);
         }
 
-        [Fact]
+        [GameFact]
         public void KeyOpensTheGateOfItsColour()
         {
             Level level = Start(GameType.Standard, 1);
@@ -120,7 +120,7 @@ namespace TestChamber.Tests
             Assert.Equal(LevelState.ScoreScreen, level.State);
         }
 
-        [Fact]
+        [GameFact]
         public void BladeKillsAndTheChamberRestartsWithALifeLess()
         {
             Level level = Start(GameType.Standard, 2);
@@ -137,7 +137,7 @@ namespace TestChamber.Tests
             Assert.Equal(Player.PlayerState.Alive, level.Player.State);
         }
 
-        [Fact]
+        [GameFact]
         public void WallGunShotKillsThePlayerInItsLine()
         {
             Level level = Start(GameType.Casual, 5);
@@ -148,7 +148,7 @@ namespace TestChamber.Tests
             Assert.Equal(3, level.Player.Lives);
         }
 
-        [Fact]
+        [GameFact]
         public void RunningOutOfTimeKillsAndNoLivesLeftEndsTheGame()
         {
             Level level = Start(GameType.Hardcore);
@@ -163,7 +163,7 @@ namespace TestChamber.Tests
             Assert.IsType<NameInputScreen>(TopScreen);
         }
 
-        [Fact]
+        [GameFact]
         public void GameOverUploadsTheNameAndSavesTheNewLocalHighScore()
         {
             SelectStorage();
@@ -198,7 +198,7 @@ namespace TestChamber.Tests
             Assert.IsType<MainMenuScreen>(TopScreen);
         }
 
-        [Fact]
+        [GameFact]
         public void PauseResumesAndQuitsToTheMainMenuAfterConfirming()
         {
             Level level = Start(GameType.Casual);

@@ -6,15 +6,72 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using TestChamber.GameStateManagement;
 using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace TestChamber.Tests
 {
+    /// <summary>
+    /// A test that runs on the one thread that owns the game and its GL context, whichever
+    /// thread the runner picks for it.
+    /// </summary>
+    [XunitTestCaseDiscoverer("TestChamber.Tests.GameFactDiscoverer", "TestChamber.Tests")]
+    public class GameFactAttribute : FactAttribute { }
+
+    public class GameFactDiscoverer : FactDiscoverer
+    {
+        public GameFactDiscoverer(IMessageSink sink) : base(sink) { }
+
+        protected override IXunitTestCase CreateTestCase(ITestFrameworkDiscoveryOptions options, ITestMethod method, IAttributeInfo attribute) =>
+            new GameTestCase(DiagnosticMessageSink, options.MethodDisplayOrDefault(), options.MethodDisplayOptionsOrDefault(), method);
+    }
+
+    public class GameTestCase : XunitTestCase
+    {
+        [Obsolete("Called by the de-serializer", true)]
+        public GameTestCase() { }
+
+        public GameTestCase(IMessageSink sink, TestMethodDisplay display, TestMethodDisplayOptions options, ITestMethod method)
+            : base(sink, display, options, method) { }
+
+        public override Task<RunSummary> RunAsync(IMessageSink sink, IMessageBus bus, object[] arguments, ExceptionAggregator aggregator, CancellationTokenSource cancellation) =>
+            GameThread.Run(() => base.RunAsync(sink, bus, arguments, aggregator, cancellation));
+    }
+
+    /// <summary>The thread that owns the game: the work handed to it runs there, one piece after another.</summary>
+    static class GameThread
+    {
+        static readonly System.Collections.Concurrent.BlockingCollection<Action> queue = new();
+
+        static GameThread()
+        {
+            new Thread(() =>
+            {
+                foreach (Action work in queue.GetConsumingEnumerable())
+                    work();
+            }) { IsBackground = true, Name = "game" }.Start();
+        }
+
+        public static Task<T> Run<T>(Func<Task<T>> work)
+        {
+            var done = new TaskCompletionSource<T>();
+            queue.Add(() =>
+            {
+                try { done.SetResult(work().GetAwaiter().GetResult()); }
+                catch (Exception e) { done.SetException(e); }
+            });
+            return done.Task;
+        }
+    }
+
     /// <summary>
     /// The real game, started once for all tests, stepped frame by frame with a fixed 1/60 s.
     /// Keys are pressed through MonoGame's own keyboard list; save data goes to a temporary
@@ -32,6 +89,7 @@ namespace TestChamber.Tests
         {
             get
             {
+                Assert.Equal("game", Thread.CurrentThread.Name);
                 if (instance == null)
                 {
                     Directory.SetCurrentDirectory(AppContext.BaseDirectory);

@@ -22,7 +22,7 @@ namespace TestChamber.Tests
             return Top<MainMenuScreen>();
         }
 
-        [Fact]
+        [GameFact]
         public void SplashLeadsToPressStartAndEnterToTheMainMenu()
         {
             Reset(new BackgroundScreen(), new SplashScreen(Instance.Content));
@@ -36,7 +36,7 @@ namespace TestChamber.Tests
             Assert.True(Screens.PastPressStart);
         }
 
-        [Fact]
+        [GameFact]
         public void MainMenuOpensItsEntriesAndQuitAsksFirst()
         {
             MainMenu();
@@ -56,7 +56,7 @@ namespace TestChamber.Tests
             Assert.True(TakeExitRequest());
         }
 
-        [Fact]
+        [GameFact]
         public void NewGameShowsTheControlsTheFirstTimeOnly()
         {
             SelectStorage();
@@ -85,7 +85,7 @@ namespace TestChamber.Tests
             Assert.Equal(GameType.Casual, GlobalShare.GameType);
         }
 
-        [Fact]
+        [GameFact]
         public void OptionsAreSavedOnBackAndReadAtStart()
         {
             SelectStorage();
@@ -124,7 +124,7 @@ namespace TestChamber.Tests
             GlobalShare.BackgroundSelection = 0;
         }
 
-        [Fact]
+        [GameFact]
         public void LeaderboardListsAnUploadedScore()
         {
             Reset();
@@ -139,7 +139,7 @@ namespace TestChamber.Tests
             Assert.Equal(4321, hardcore.Score[System.Array.IndexOf(hardcore.PlayerName, "Lena")]);
         }
 
-        [Fact]
+        [GameFact]
         public void CreditsScrollAndCloseOnEscape()
         {
             MainMenu();
@@ -156,7 +156,7 @@ namespace TestChamber.Tests
             Assert.IsType<MainMenuScreen>(TopScreen);
         }
 
-        [Fact]
+        [GameFact]
         public void RemovedStorageShowsItsPopupOnce()
         {
             SelectStorage();

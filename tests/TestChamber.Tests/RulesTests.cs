@@ -38,7 +38,7 @@ namespace TestChamber.Tests
             return level;
         }
 
-        [Fact]
+        [GameFact]
         public void TallyDrainsTimeIntoPointsAndALifeAtEachThousand()
         {
             // 1.35 s: six frames of 2 points, one of 1, and the last 0.05 s is dropped.
@@ -53,7 +53,7 @@ namespace TestChamber.Tests
             Assert.Equal(1, Top<GameplayScreen>().LevelIndex);
         }
 
-        [Fact]
+        [GameFact]
         public void BonusCrossingAThousandEarnsALife()
         {
             Level level = Tally(GameType.Standard, 950, .05f);
@@ -63,7 +63,7 @@ namespace TestChamber.Tests
             Assert.Equal(4, level.Player.Lives);
         }
 
-        [Fact]
+        [GameFact]
         public void SkipAddsTheRestAndRecountsLivesFromTheStartingScore()
         {
             Level level = Tally(GameType.Standard, 950, 100.05f);
@@ -76,7 +76,7 @@ namespace TestChamber.Tests
             Assert.Equal(3 + 2, level.Player.Lives);
         }
 
-        [Fact]
+        [GameFact]
         public void OnlyStandardEarnsExtraLives()
         {
             Level level = Tally(GameType.Casual, 950, 100.05f);
@@ -87,7 +87,7 @@ namespace TestChamber.Tests
             Assert.Equal(3, level.Player.Lives);
         }
 
-        [Fact]
+        [GameFact]
         public void KidsSkipTheTally()
         {
             Level level = Tally(GameType.Kids, 0, 10);
@@ -95,7 +95,7 @@ namespace TestChamber.Tests
             Assert.Equal(1, Top<GameplayScreen>().LevelIndex);
         }
 
-        [Fact]
+        [GameFact]
         public void AddedTimeIsCappedAt120()
         {
             Level level = NewLevel(GameType.Standard);
@@ -119,7 +119,7 @@ namespace TestChamber.Tests
             return player;
         }
 
-        [Fact]
+        [GameFact]
         public void LivesDependOnTheModeAndOneDeathCostsOneLife()
         {
             Level level = NewLevel(GameType.Standard);
@@ -135,7 +135,7 @@ namespace TestChamber.Tests
             }
         }
 
-        [Fact]
+        [GameFact]
         public void FloorSpikesKillOnlyWhileUp()
         {
             Level level = LoadFile("<Obstacles><FloorSpikes><properties><property name=\"timeUp\" value=\"0.5\" />"
@@ -185,7 +185,7 @@ namespace TestChamber.Tests
         static string Tile(string sheet, string flip) =>
             "<Tile Sheet=\"" + sheet + "\" SrcRect=\"0 0 64 64\" DstRect=\"100 200 64 32\"" + (flip == null ? "" : " Flip=\"" + flip + "\"") + " />";
 
-        [Fact]
+        [GameFact]
         public void PadsAreReadFromTheirCentre()
         {
             Level level = LoadFile("<StartPad X=\"200\" Y=\"300\" Width=\"100\" Height=\"60\" /><EndPad X=\"1000\" Y=\"400\" Width=\"64\" Height=\"32\" />");
@@ -197,7 +197,7 @@ namespace TestChamber.Tests
             finally { File.Delete(testFile); }
         }
 
-        [Fact]
+        [GameFact]
         public void LayersComeReversedWithOffsetsAndFlips()
         {
             Layer[] layers = LoadLayers(
@@ -216,7 +216,7 @@ namespace TestChamber.Tests
             Assert.Empty(((TileLayer)layers[0]).Tiles);
         }
 
-        [Fact]
+        [GameFact]
         public void EmptyObstaclesLoadNothing()
         {
             // Read past the empty tag, the next element would be built as an obstacle.
@@ -255,13 +255,13 @@ namespace TestChamber.Tests
             }
         }
 
-        [Fact]
+        [GameFact]
         public void ChosenBackgroundIsForced()
         {
             Assert.Equal(backgrounds, Backgrounds(1, 2, 3, 4, 5, 6));
         }
 
-        [Fact]
+        [GameFact]
         public void RandomBackgroundNeverRepeats()
         {
             string[] picks = Backgrounds(new int[60]);
@@ -303,7 +303,7 @@ namespace TestChamber.Tests
         // Standard block 1000..100, Hardcore block 500..50.
         static int[] Table() => Enumerable.Range(0, 10).Select(i => 1000 - 100 * i).Concat(Enumerable.Range(0, 10).Select(i => 500 - 50 * i)).ToArray();
 
-        [Fact]
+        [GameFact]
         public void EachModeReadsItsOwnTenOfTheTwenty()
         {
             WithTable(Table(), () =>
@@ -315,7 +315,7 @@ namespace TestChamber.Tests
             });
         }
 
-        [Fact]
+        [GameFact]
         public void NewHighScoreMustBeatTheModesTenth()
         {
             WithTable(Table(), () =>
@@ -329,7 +329,7 @@ namespace TestChamber.Tests
             });
         }
 
-        [Fact]
+        [GameFact]
         public void SavedScoreIsInsertedBelowTiesAndShiftsOnlyItsBlock()
         {
             WithTable(Table(), () =>
@@ -345,7 +345,7 @@ namespace TestChamber.Tests
             });
         }
 
-        [Fact]
+        [GameFact]
         public void WithoutATableAnyScoreIsNewButNothingIsSaved()
         {
             WithTable(null, () =>
@@ -361,7 +361,7 @@ namespace TestChamber.Tests
 
         #region Online leaderboards
 
-        [Fact]
+        [GameFact]
         public void OnlineScoresComeBackAsNamesAndScoresByRank()
         {
             _ = Instance;
@@ -374,7 +374,7 @@ namespace TestChamber.Tests
             Assert.Equal(new[] { 700, 300, 0 }, data.Score.Take(3));
         }
 
-        [Fact]
+        [GameFact]
         public void ReplyWithoutServerMarkGivesNoTable()
         {
             var parse = typeof(OnlineLeaderboards).GetMethod("parseToHighscoreTable", BindingFlags.NonPublic | BindingFlags.Static);
@@ -396,7 +396,7 @@ namespace TestChamber.Tests
                 handler(Instance.Window, new TextInputEventArgs(c));
         }
 
-        [Fact]
+        [GameFact]
         public void NameBoxTakesUpTo16PrintableCharactersAndBackspace()
         {
             var box = new NameInputScreen(0, "Chamber 01");
