@@ -387,15 +387,6 @@ namespace TestChamber.Tests
 
         #region Name box
 
-        /// <summary>Raises the window's text input, which the stand-in hands on while input is started.</summary>
-        static void Type(string text)
-        {
-            var field = typeof(GameWindow).GetField("TextInput", BindingFlags.NonPublic | BindingFlags.Instance);
-            var handler = (EventHandler<TextInputEventArgs>)field.GetValue(Instance.Window);
-            foreach (char c in text)
-                handler(Instance.Window, new TextInputEventArgs(c));
-        }
-
         [GameFact]
         public void NameBoxTakesUpTo16PrintableCharactersAndBackspace()
         {
