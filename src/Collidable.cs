@@ -16,16 +16,13 @@ namespace TestChamber
         /// </summary>
         public static PhysicsSimulator Simulator;
 
-        public Body Body;
-        public Geom Geom;
-
         public void SetRectangle(Vector2 position, float width, float height)
         {
-            Body = BodyFactory.Instance.CreateRectangleBody(Simulator, width, height, 1f);
-            Body.IsStatic = true;
-            Body.Position = position;
-            Geom = GeomFactory.Instance.CreateRectangleGeom(Simulator, Body, width, height);
-            Geom.Tag = this;
+            Body body = BodyFactory.Instance.CreateRectangleBody(Simulator, width, height, 1f);
+            body.IsStatic = true;
+            body.Position = position;
+            Geom geom = GeomFactory.Instance.CreateRectangleGeom(Simulator, body, width, height);
+            geom.Tag = this;
         }
     }
 }

@@ -5,15 +5,11 @@ namespace TestChamber
 {
     public class TileLayer : Layer
     {
-        public int TileWidth;
-        public int TileHeight;
         public List<Tile> Tiles = new List<Tile>();
 
         public TileLayer(string name, int tileWidth, int tileHeight)
         {
             Name = name;
-            TileWidth = tileWidth;
-            TileHeight = tileHeight;
         }
 
         public override void Draw(SpriteBatch sb)

@@ -31,14 +31,11 @@ namespace TestChamber
         /// </summary>
         public static void AppendWithoutGarbage(StringBuilder sb, int number)
         {
-            if (number < 0)
-                sb.Append('-');
-            long n = Math.Abs((long)number);
-            long div = 1;
-            while (div * 10 <= n)
+            int div = 1;
+            while (div <= number / 10)
                 div *= 10;
             for (; div > 0; div /= 10)
-                sb.Append((char)('0' + n / div % 10));
+                sb.Append((char)('0' + number / div % 10));
         }
 
         /// <summary>

@@ -54,7 +54,7 @@ namespace TestChamber.GameStateManagement
 
             elapsedTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
 
-            // Removing this screen and adding the main menu happen together, so the handoff occurs
+            // Removing this screen and adding the Press Start screen happen together, so the handoff occurs
             // once the wait is up.
             if (elapsedTime >= TotalWaitTime)
             {

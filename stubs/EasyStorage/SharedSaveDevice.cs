@@ -8,9 +8,7 @@ namespace EasyStorage
 {
     public enum SaveDeviceEventResponse
     {
-        Prompt,
-        Force,
-        Nothing
+        Force
     }
 
     public class SaveDeviceEventArgs : EventArgs

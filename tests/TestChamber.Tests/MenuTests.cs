@@ -146,8 +146,11 @@ namespace TestChamber.Tests
             for (int i = 0; i < 3; i++)
                 Press(Keys.Down);
             Press(Keys.Enter);
-            Assert.IsType<CreditsScreen>(TopScreen);
+            var credits = Assert.IsType<CreditsScreen>(TopScreen);
+            FieldInfo yMod = typeof(CreditsScreen).GetField("yMod", BindingFlags.NonPublic | BindingFlags.Instance);
+            float start = (float)yMod.GetValue(credits);
             Seconds(2);
+            Assert.True((float)yMod.GetValue(credits) < start - 50);
             Hold(Keys.Escape);
             Instance.Frames(1);
             Assert.IsType<CreditsScreen>(TopScreen);

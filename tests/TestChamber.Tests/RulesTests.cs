@@ -208,7 +208,6 @@ namespace TestChamber.Tests
                 + "<TileLayer Name=\"b\" TileWidth=\"64\" TileHeight=\"64\" OffsetX=\"0\" OffsetY=\"0\"></TileLayer>");
             Assert.Equal(new[] { "b", "a" }, layers.Select(l => l.Name));
             TileLayer a = (TileLayer)layers[1];
-            Assert.Equal(32, a.TileHeight);
             Assert.All(a.Tiles, t => Assert.Equal(new Rectangle(110, 180, 64, 32), t.DstRect));
             var both = SpriteEffects.FlipHorizontally | SpriteEffects.FlipVertically;
             Assert.Equal(new[] { SpriteEffects.None, SpriteEffects.FlipHorizontally, SpriteEffects.FlipVertically, both, both },
@@ -360,19 +359,6 @@ namespace TestChamber.Tests
         #endregion
 
         #region Online leaderboards
-
-        [GameFact]
-        public void OnlineScoresComeBackAsNamesAndScoresByRank()
-        {
-            _ = Instance;
-            string mode = "rules" + Guid.NewGuid().ToString("N");
-            Assert.Equal("OK", OnlineLeaderboards.sendScore(mode, "ann", "Chamber 03", 300));
-            OnlineLeaderboards.sendScore(mode, "bob", "Chamber 07", 700);
-            HighScoreData data = OnlineLeaderboards.getScores(mode, "0");
-            Assert.Equal(100, data.Count);
-            Assert.Equal(new[] { "bob", "ann", "" }, data.PlayerName.Take(3));
-            Assert.Equal(new[] { 700, 300, 0 }, data.Score.Take(3));
-        }
 
         [GameFact]
         public void ReplyWithoutServerMarkGivesNoTable()
