@@ -73,11 +73,10 @@ namespace TestChamber
         
         public void Update(GameTime gameTime)
         {
-            // Removing inside an index loop shifts the next message into slot i, so the message
-            // right after a removed one is not updated this frame. Messages only advance while the
-            // level is Playing.
+            // The loop runs backwards, so removing a message shifts none that are still to be
+            // updated this frame. Messages only advance while the level is Playing.
             if (level.State == LevelState.Playing)
-                for (int i = 0; i < TimeOrbMessages.Count; i++)
+                for (int i = TimeOrbMessages.Count - 1; i >= 0; i--)
                     if (!TimeOrbMessages[i].Update(gameTime))
                         TimeOrbMessages.Remove(TimeOrbMessages[i]);  
         }

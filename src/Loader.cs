@@ -202,10 +202,10 @@ namespace TestChamber
                     int tileWidth = Convert.ToInt32(reader.GetAttribute(tileWidthStr));
                     int tileHeight = Convert.ToInt32(reader.GetAttribute(tileHeightStr));
 
-                    //See if layer has offset value
+                    //See if layer has offset value; a missing one counts as zero
                     Vector2 off = new Vector2(
-                        float.Parse(reader.GetAttribute(offsetX), System.Globalization.CultureInfo.InvariantCulture),
-                        float.Parse(reader.GetAttribute(offsetY), System.Globalization.CultureInfo.InvariantCulture));
+                        float.Parse(reader.GetAttribute(offsetX) ?? "0", System.Globalization.CultureInfo.InvariantCulture),
+                        float.Parse(reader.GetAttribute(offsetY) ?? "0", System.Globalization.CultureInfo.InvariantCulture));
 
                     //create layer
                     TileLayer layer = new TileLayer(name, tileWidth, tileHeight);

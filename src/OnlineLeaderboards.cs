@@ -29,15 +29,20 @@ namespace TestChamber
             newStream.Write(byteArray, 0, byteArray.Length);
             newStream.Close();
 
-            response = request.GetResponse();
-            Console.WriteLine(((HttpWebResponse)response).StatusDescription);
-            newStream = response.GetResponseStream();
-            newReader = new StreamReader(newStream);
-            result = newReader.ReadToEnd();
-
-            if (newReader != null) newReader.Close();
-            if (newStream != null) newStream.Close();
-            if (response != null) response.Close();
+            try
+            {
+                response = request.GetResponse();
+                Console.WriteLine(((HttpWebResponse)response).StatusDescription);
+                newStream = response.GetResponseStream();
+                newReader = new StreamReader(newStream);
+                result = newReader.ReadToEnd();
+            }
+            finally
+            {
+                if (newReader != null) newReader.Close();
+                if (newStream != null) newStream.Close();
+                if (response != null) response.Close();
+            }
 
             return result;
         }
@@ -104,7 +109,7 @@ namespace TestChamber
         public static string sendScore(string modeid, string name, string info, int score)
         {
             string hashcode = name + info + score.ToString() + "SCORE_HASH_SALT_PLACEHOLDER";
-            string postString = "ModeID=" + modeid + "&Name=" + name + "&Info=" + info + "&Score=" + score.ToString() + "&Hash=" + hashString(hashcode);
+            string postString = "ModeID=" + modeid + "&Name=" + Uri.EscapeDataString(name) + "&Info=" + Uri.EscapeDataString(info) + "&Score=" + score.ToString() + "&Hash=" + hashString(hashcode);
             string returnString = null;
 
             returnString = webPost("http://scores.example/Games/48Chambers/submitscore.php", postString);

@@ -65,6 +65,8 @@ namespace TestChamber
             // One looped instance per ball, so each ball's volume can be set on its own.
             sfxiSpin = sfxSpin.CreateInstance();
             sfxiSpin.IsLooped = true;
+            // Silent until Update sets the volume from the distance, so a far ball starts quiet.
+            sfxiSpin.Volume = 0;
 
             this.speed = speed;
             // The spin argument is ignored; every ball starts at this fixed angle.

@@ -100,6 +100,12 @@ namespace TestChamber.GameStateManagement
             spinningBladeShadow = ScreenManager.Content.Load<Texture2D>("spikeBall_shadow");
 
         }
+
+        public override void UnloadContent()
+        {
+            sb.Dispose();
+        }
+
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
             if (KillScreen)

@@ -80,6 +80,11 @@ namespace TestChamber.GameStateManagement
             base.LoadContent();
         }//End:LoadContent
 
+        public override void UnloadContent()
+        {
+            spritebatch.Dispose();
+        }
+
         public override void Update(GameTime gameTime, bool otherScreenHasFocus, bool coveredByOtherScreen)
         {
             //Control the rate of scrolling

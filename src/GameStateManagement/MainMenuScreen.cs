@@ -126,6 +126,11 @@ namespace TestChamber.GameStateManagement
 
         }
 
+        public override void UnloadContent()
+        {
+            sb.Dispose();
+        }
+
         #endregion
 
         #region Update and Draw

@@ -157,7 +157,8 @@ namespace TestChamber.GameStateManagement
             // firing a second selection in the same frame.
             if (mouseValid && input.CurrentMouseState.LeftButton == ButtonState.Pressed && input.LastMouseState.LeftButton == ButtonState.Released)
             {
-                ScreenManager.sfxItemAccept.Play(0.45f, 0, 0);
+                if (PlayAcceptSound)
+                    ScreenManager.sfxItemAccept.Play(0.45f, 0, 0);
                 OnSelectEntry(selectedEntry, GlobalShare.ControllingPlayer);
                 return;
             }

@@ -71,9 +71,8 @@ namespace TestChamber.GameStateManagement
             int nLPos = message.IndexOf("\r\n");
             while (nLPos > 0)
             {
+                lines++;
                 nLPos = message.IndexOf("\r\n", nLPos + 1);
-                if (nLPos > 0)
-                    lines++;
             }
                
             // The text is centred on a fixed 1280 width, not on the viewport.

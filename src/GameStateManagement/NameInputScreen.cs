@@ -157,7 +157,8 @@ namespace TestChamber.GameStateManagement
                     uploadState = RequestState.Error;
                 }
 
-                // The screen closes itself only on this path, after a non-null result.
+                // The screen closes itself on this path, after a non-null result. After an error
+                // the message stays until select or cancel closes it.
                 ExitScreen();
             }
         }
@@ -176,7 +177,7 @@ namespace TestChamber.GameStateManagement
 
         public override void HandleInput(InputState input)
         {
-            // Accept and Cancel set exited. After that, input is ignored, so a second Accept
+            // Accept and Cancel set exited. After that, the form ignores input, so a second Accept
             // cannot call RunWorkerAsync while the worker is busy, which would throw.
             if (!exited)
             {
@@ -220,10 +221,16 @@ namespace TestChamber.GameStateManagement
                         Accept();
                 }
                 // Enter is read from keyboard state index 0 only.
-                if (input.LastKeyboardStates[0].IsKeyUp(Keys.Enter) && input.CurrentKeyboardStates[0].IsKeyDown(Keys.Enter))
+                if (!exited && input.LastKeyboardStates[0].IsKeyUp(Keys.Enter) && input.CurrentKeyboardStates[0].IsKeyDown(Keys.Enter))
                 {
                     Accept();
                 }
+            }
+            else if (uploadState == RequestState.Error)
+            {
+                PlayerIndex playerIndex;
+                if (input.IsMenuSelect(ControllingPlayer, out playerIndex) || input.IsMenuCancel(ControllingPlayer, out playerIndex))
+                    ExitScreen();
             }
         }
 
@@ -369,11 +376,12 @@ namespace TestChamber.GameStateManagement
                     0, Vector2.Zero, usageScale, SpriteEffects.None, 1);
                 
             }
-            else if (uploadState == RequestState.Uploading)
+            else if (uploadState == RequestState.Uploading || uploadState == RequestState.Error)
             {
                 // text
-                var size = ScreenManager.Font.MeasureString(requesting) * font2Scale;
-                spriteBatch.DrawString(ScreenManager.Font, requesting,
+                string status = uploadState == RequestState.Error ? error : requesting;
+                var size = ScreenManager.Font.MeasureString(status) * font2Scale;
+                spriteBatch.DrawString(ScreenManager.Font, status,
                     new Vector2(640 - size.X / 2, textPosition.Y + 85), Color.White, 0, Vector2.Zero, font2Scale, SpriteEffects.None, 1);
             }
 

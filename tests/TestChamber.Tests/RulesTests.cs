@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -205,14 +206,16 @@ namespace TestChamber.Tests
                 + Tile("japaneseWalls", "None") + Tile("japaneseWalls", "FlipHorizontally") + Tile("japaneseWalls", "FlipVertically")
                 + Tile("japaneseWalls", null) + Tile("japaneseWalls", "Sideways") + "</TileLayer>"
                 + "<DecalLayer Name=\"d\" />"
-                + "<TileLayer Name=\"b\" TileWidth=\"64\" TileHeight=\"64\" OffsetX=\"0\" OffsetY=\"0\"></TileLayer>");
-            Assert.Equal(new[] { "b", "a" }, layers.Select(l => l.Name));
-            TileLayer a = (TileLayer)layers[1];
+                + "<TileLayer Name=\"b\" TileWidth=\"64\" TileHeight=\"64\" OffsetX=\"0\" OffsetY=\"0\"></TileLayer>"
+                + "<TileLayer Name=\"c\" TileWidth=\"64\" TileHeight=\"64\">" + Tile("japaneseWalls", "None") + "</TileLayer>");
+            Assert.Equal(new[] { "c", "b", "a" }, layers.Select(l => l.Name));
+            Assert.Equal(new Rectangle(100, 200, 64, 32), ((TileLayer)layers[0]).Tiles.Single().DstRect);
+            TileLayer a = (TileLayer)layers[2];
             Assert.All(a.Tiles, t => Assert.Equal(new Rectangle(110, 180, 64, 32), t.DstRect));
             var both = SpriteEffects.FlipHorizontally | SpriteEffects.FlipVertically;
             Assert.Equal(new[] { SpriteEffects.None, SpriteEffects.FlipHorizontally, SpriteEffects.FlipVertically, both, both },
                 a.Tiles.Select(t => t.Effects));
-            Assert.Empty(((TileLayer)layers[0]).Tiles);
+            Assert.Empty(((TileLayer)layers[1]).Tiles);
         }
 
         [GameFact]
@@ -397,6 +400,28 @@ namespace TestChamber.Tests
             {
                 typeof(NameInputScreen).GetMethod("Cancel", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, null);
             }
+        }
+
+        [GameFact]
+        public void UploadStartsOnceAndAFailureStaysUntilAPress()
+        {
+            var box = new NameInputScreen(0, "Chamber 01");
+            Reset(box);
+            // The upload fails as it does when sendScore throws.
+            var worker = (BackgroundWorker)typeof(NameInputScreen).GetField("worker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
+            worker.DoWork -= (DoWorkEventHandler)Delegate.CreateDelegate(typeof(DoWorkEventHandler), box, "bw_DoWork");
+            worker.DoWork += (s, e) => e.Cancel = true;
+
+            // A click on "upload" and Enter in the same frame.
+            var input = new InputState();
+            input.CurrentMouseState = new MouseState(690, 380, 0, ButtonState.Pressed, ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+            input.CurrentKeyboardStates[0] = new KeyboardState(Keys.Enter);
+            box.HandleInput(input);
+            Seconds(0.5);
+            Assert.Same(box, TopScreen);
+            Press(Keys.Escape);
+            Seconds(0.5);
+            Assert.DoesNotContain(box, Screens.GetScreens());
         }
 
         #endregion
