@@ -82,7 +82,7 @@ namespace TestChamber
             Origin = new Vector2(back.Width / 2, back.Height / 2);
             body.Position = position;
             // Unit vector the trap faces: rotation 0 gives (0, -1), pointing up the screen.
-            Direction = new Vector2((float)Math.Sin((double)Rotation), -(float)Math.Cos((double)Rotation));
+            Direction = new Vector2((float)Math.Sin(Rotation), -(float)Math.Cos(Rotation));
         }
 
         private bool HandleCollision(Geom g1, Geom g2, ContactList contactList)

@@ -20,8 +20,7 @@ namespace TestChamber
 
             WebRequest request = WebRequest.Create(_URI);
             request.Method = "POST";
-            string postData = _postString;
-            byte[] byteArray = Encoding.UTF8.GetBytes(postData);
+            byte[] byteArray = Encoding.UTF8.GetBytes(_postString);
             request.ContentType = "application/x-www-form-urlencoded";
             request.ContentLength = byteArray.Length;
 
@@ -110,9 +109,7 @@ namespace TestChamber
         {
             string hashcode = name + info + score.ToString() + "SCORE_HASH_SALT_PLACEHOLDER";
             string postString = "ModeID=" + modeid + "&Name=" + Uri.EscapeDataString(name) + "&Info=" + Uri.EscapeDataString(info) + "&Score=" + score.ToString() + "&Hash=" + hashString(hashcode);
-            string returnString = null;
-
-            returnString = webPost("http://scores.example/Games/48Chambers/submitscore.php", postString);
+            string returnString = webPost("http://scores.example/Games/48Chambers/submitscore.php", postString);
 
             return returnString.Trim();
         }

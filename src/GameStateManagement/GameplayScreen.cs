@@ -112,7 +112,7 @@ namespace TestChamber.GameStateManagement
                 // The spinner turns by 0.25 radians per Update rather than per second, so its
                 // speed follows the frame rate. At 60 updates per second that is 15 radians per
                 // second.
-                loadRotation += (float).25;
+                loadRotation += .25f;
                 // The fade ends once the elapsed time reaches 0.3 s, so the overlay alpha in Draw
                 // goes from 1 down to about 0. With frames of 1/60 s this takes about 18 frames.
                 if (fadeInElapsedTime >= totalFadeInTime)
@@ -123,7 +123,7 @@ namespace TestChamber.GameStateManagement
             else if (Level.State == LevelState.FadingOut)
             {
                 fadeOutElapsedTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
-                loadRotation += (float).25;
+                loadRotation += .25f;
                 if (fadeOutElapsedTime >= totalFadeOutTime)
                     Level.State = LevelState.WaitingForLoad;
             }

@@ -30,16 +30,14 @@ namespace TestChamber.GameStateManagement
         {
             // Create our menu entries.
             MenuEntry playGameMenuEntry = new MenuEntry("New Game");
-            string title = "Highscores";
-            title = "Leaderboard";
-            var playerMenuEntry = new MenuEntry(title);
+            var highScoreMenuEntry = new MenuEntry("Leaderboard");
             
             var optionsMenuEntry = new MenuEntry("Options");
             var creditsMenuEntry = new MenuEntry("Credits");
             var exitMenuEntry = new MenuEntry("Quit");
             
             playGameMenuEntry.Selected += PlayGameMenuEntrySelected;
-            playerMenuEntry.Selected += HighScoreMenuEntrySelected;
+            highScoreMenuEntry.Selected += HighScoreMenuEntrySelected;
             optionsMenuEntry.Selected += OptionsMenuEntrySelected;
             creditsMenuEntry.Selected += CreditsMenuEntrySelected;
             // Quit is routed to the cancel handler, so it shows the same confirmation box as
@@ -49,7 +47,7 @@ namespace TestChamber.GameStateManagement
 
             // Add entries to the menu.
             MenuEntries.Add(playGameMenuEntry);
-            MenuEntries.Add(playerMenuEntry);
+            MenuEntries.Add(highScoreMenuEntry);
             MenuEntries.Add(optionsMenuEntry);
             MenuEntries.Add(creditsMenuEntry);
             MenuEntries.Add(exitMenuEntry);

@@ -318,12 +318,12 @@ namespace TestChamber.GameStateManagement
                 if (IsActive && (i == selectedEntry))
                 {
                     if(Locked)
-                        color = new Color(240, 65, 39, (int)TransitionAlpha);
+                        color = new Color(240, 65, 39, TransitionAlpha);
                     else
                         color = Color.Lerp(TestChamber.Graphics.ColorHelper.DarkBlue, TestChamber.Graphics.ColorHelper.Blue, sine);
                 }
 
-                Vector2 origin = new Vector2(0, (float)(ScreenManager.Font.LineSpacing / 2));
+                Vector2 origin = new Vector2(0, ScreenManager.Font.LineSpacing / 2);
                 Vector2 size = ScreenManager.Font.MeasureString(menuEntries[i].Text);
 
                 spriteBatch.DrawString(ScreenManager.Font, menuEntries[i].Text, position, color,

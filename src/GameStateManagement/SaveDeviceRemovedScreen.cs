@@ -64,8 +64,8 @@ namespace TestChamber.GameStateManagement
             Color textColor = Color.Lerp(c1, c2, pulsate / MathHelper.Pi);
 
             Viewport vp = ScreenManager.GraphicsDevice.Viewport;
-            float viewW = (float)vp.Width;
-            float viewH = (float)vp.Height;
+            float viewW = vp.Width;
+            float viewH = vp.Height;
             float txtScale = 0.9f;
 
             // Center the text in the viewport.
