@@ -14,7 +14,7 @@ namespace TestChamber
         private static string bonusLarge = "bonus_large";
         private static string bonusSmall = "bonus_small";
         private const float LifeTime = .75f;
-        private float elaspedTime = 0f;
+        private float elapsedTime = 0f;
         private Texture2D texture;
 
         public Level Level { get; set; }
@@ -39,14 +39,14 @@ namespace TestChamber
 
         public bool Update(GameTime gameTime)
         {
-            elaspedTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
+            elapsedTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
 
             position.Y--;
 
-            Color color = Color.Lerp(BaseColor, Graphics.ColorHelper.Red, (elaspedTime / LifeTime));
+            Color color = Color.Lerp(BaseColor, Graphics.ColorHelper.Red, (elapsedTime / LifeTime));
             DrawColor = new Color((int)color.R, (int)color.G, (int)color.B, 255);
 
-            if (elaspedTime >= LifeTime)
+            if (elapsedTime >= LifeTime)
             {
                 return false;
             }

@@ -14,7 +14,7 @@ namespace TestChamber.GameStateManagement
     class ChooseModeMenuScreen : MenuScreen
     {
         MenuEntry casualMenuEntry;
-        MenuEntry challengeMenuEntry;
+        MenuEntry standardMenuEntry;
         MenuEntry hardcoreMenuEntry;
 
         Texture2D menuBox;
@@ -30,7 +30,7 @@ namespace TestChamber.GameStateManagement
         const string lives = "3 extra lives";
         const string scoring = "earn bonus lives";
         const string suit = "roll up your sleeves";
-        const string oneLfie = "one life to live";
+        const string oneLife = "one life to live";
         const string noBonus = "no bonus lives";
         const string master = "masters only";
 
@@ -45,26 +45,26 @@ namespace TestChamber.GameStateManagement
             this.ShowBack = true;
 
             //Create three Empty MenuEntry's and assign their Selected (enter) Targets
-            casualMenuEntry = new MenuEntry(string.Empty); ;
-            challengeMenuEntry = new MenuEntry(string.Empty);
+            casualMenuEntry = new MenuEntry(string.Empty);
+            standardMenuEntry = new MenuEntry(string.Empty);
             hardcoreMenuEntry = new MenuEntry(string.Empty);
             this.SetMenuEntryText();
             // All three entries share one handler; the mode comes from selectedEntry, not from
             // which entry raised the event.
             casualMenuEntry.Selected += Accepted;
-            challengeMenuEntry.Selected += Accepted; //Accepted
+            standardMenuEntry.Selected += Accepted;
             hardcoreMenuEntry.Selected += Accepted;
 
             // Add entries to the menu.
             MenuEntries.Add(casualMenuEntry);
-            MenuEntries.Add(challengeMenuEntry);
+            MenuEntries.Add(standardMenuEntry);
             MenuEntries.Add(hardcoreMenuEntry);
 
         }
         void SetMenuEntryText()
         {
             casualMenuEntry.Text = "Casual";
-            challengeMenuEntry.Text = "Standard";
+            standardMenuEntry.Text = "Standard";
             hardcoreMenuEntry.Text = "Hardcore";
         }
         public override void LoadContent()
@@ -110,7 +110,7 @@ namespace TestChamber.GameStateManagement
                     spriteBatch.DrawString(ScreenManager.Font, suit, new Vector2(671, 343), Color.White, 0, Vector2.Zero, 0.6f, SpriteEffects.None, 1);
                     break;
                 case GameType.Hardcore:
-                    spriteBatch.DrawString(ScreenManager.Font, oneLfie, new Vector2(671, 273), Color.White, 0, Vector2.Zero, 0.6f, SpriteEffects.None, 1);
+                    spriteBatch.DrawString(ScreenManager.Font, oneLife, new Vector2(671, 273), Color.White, 0, Vector2.Zero, 0.6f, SpriteEffects.None, 1);
                     spriteBatch.DrawString(ScreenManager.Font, noBonus, new Vector2(671, 308), Color.White, 0, Vector2.Zero, 0.6f, SpriteEffects.None, 1);
                     spriteBatch.DrawString(ScreenManager.Font, master, new Vector2(671, 343), Color.White, 0, Vector2.Zero, 0.6f, SpriteEffects.None, 1);
                     break;

@@ -36,7 +36,7 @@ namespace TestChamber.Levels
         private const float CompletionTimeWait = 1f;
 
         private const float FinishTimeWait = 3f;
-        private const int extraLivesMutliplier = 1000;
+        private const int extraLivesMultiplier = 1000;
 
         private const int levelBonus = 100;
 
@@ -96,7 +96,7 @@ namespace TestChamber.Levels
 
             // Integer division counts whole thousands, so a score of 950 plus the 100 bonus
             // crosses from 0 to 1 and earns a life.
-            if (level.Player.Score / extraLivesMutliplier < (level.Player.Score + levelBonus) / extraLivesMutliplier)
+            if (level.Player.Score / extraLivesMultiplier < (level.Player.Score + levelBonus) / extraLivesMultiplier)
             {
                 AddExtraLife();
             }
@@ -173,7 +173,7 @@ namespace TestChamber.Levels
 
             // The crossing test includes the bonus, so a boundary already crossed in Init is not
             // counted a second time.
-            if ((level.Player.Score + pointsEarned + levelBonus) / extraLivesMutliplier < (level.Player.Score + newPointsEarned + levelBonus) / extraLivesMutliplier)
+            if ((level.Player.Score + pointsEarned + levelBonus) / extraLivesMultiplier < (level.Player.Score + newPointsEarned + levelBonus) / extraLivesMultiplier)
             {
                 AddExtraLife();
             }
@@ -208,8 +208,8 @@ namespace TestChamber.Levels
                     level.RemainingTime = 0;
                     if (GlobalShare.GameType == GameType.Standard)
                     {
-                        int before = level.Player.Score / extraLivesMutliplier;
-                        int after = (level.Player.Score + levelBonus + pointsEarned) / extraLivesMutliplier;
+                        int before = level.Player.Score / extraLivesMultiplier;
+                        int after = (level.Player.Score + levelBonus + pointsEarned) / extraLivesMultiplier;
                         // Lives are recomputed from the starting score to the final total, so any
                         // lives already counted during the drain are replaced by this figure
                         // rather than added to it.
