@@ -39,9 +39,9 @@ namespace TestChamber.GameStateManagement
         Texture2D walls;
         Texture2D player;
         Texture2D playerBright;
-        Texture2D spinningBlade;
+        Texture2D spikeBall;
         Texture2D playerShadow;
-        Texture2D spinningBladeShadow;
+        Texture2D spikeBallShadow;
 
         float highlightAlpha;
         readonly float highlightRate = .025f;
@@ -96,8 +96,8 @@ namespace TestChamber.GameStateManagement
             player = ScreenManager.Content.Load<Texture2D>("player");
             playerBright = ScreenManager.Content.Load<Texture2D>("player1");
             playerShadow = ScreenManager.Content.Load<Texture2D>("player_shadow");
-            spinningBlade = ScreenManager.Content.Load<Texture2D>("spikeBall");
-            spinningBladeShadow = ScreenManager.Content.Load<Texture2D>("spikeBall_shadow");
+            spikeBall = ScreenManager.Content.Load<Texture2D>("spikeBall");
+            spikeBallShadow = ScreenManager.Content.Load<Texture2D>("spikeBall_shadow");
 
         }
 
@@ -277,14 +277,14 @@ namespace TestChamber.GameStateManagement
             // and uses the plain sprite's size for its origin.
             sb.Draw(playerBright, playerPos, null, Color.White * highlightAlpha, playerRot, new Vector2(player.Width / 2, player.Height / 2), 1f, SpriteEffects.None, 1f);
 
-            sb.Draw(spinningBladeShadow, bladePos, null, Color.White, spikeRot, new Vector2(spinningBladeShadow.Width / 2, spinningBladeShadow.Height / 2), 1f, SpriteEffects.None, 1f);
-            sb.Draw(spinningBlade, bladePos, null, Color.White, spikeRot, new Vector2(spinningBlade.Width / 2, spinningBlade.Height / 2), 1f, SpriteEffects.None, 1f);
+            sb.Draw(spikeBallShadow, bladePos, null, Color.White, spikeRot, new Vector2(spikeBallShadow.Width / 2, spikeBallShadow.Height / 2), 1f, SpriteEffects.None, 1f);
+            sb.Draw(spikeBall, bladePos, null, Color.White, spikeRot, new Vector2(spikeBall.Width / 2, spikeBall.Height / 2), 1f, SpriteEffects.None, 1f);
 
-            sb.Draw(spinningBladeShadow, blade2Pos, null, Color.White, spikeRot, new Vector2(spinningBladeShadow.Width / 2, spinningBladeShadow.Height / 2), 1f, SpriteEffects.None, 1f);
-            sb.Draw(spinningBlade, blade2Pos, null, Color.White, spikeRot, new Vector2(spinningBlade.Width / 2, spinningBlade.Height / 2), 1f, SpriteEffects.None, 1f);
+            sb.Draw(spikeBallShadow, blade2Pos, null, Color.White, spikeRot, new Vector2(spikeBallShadow.Width / 2, spikeBallShadow.Height / 2), 1f, SpriteEffects.None, 1f);
+            sb.Draw(spikeBall, blade2Pos, null, Color.White, spikeRot, new Vector2(spikeBall.Width / 2, spikeBall.Height / 2), 1f, SpriteEffects.None, 1f);
 
-            sb.Draw(spinningBladeShadow, blade3Pos, null, Color.White, spikeRot, new Vector2(spinningBladeShadow.Width / 2, spinningBladeShadow.Height / 2), 1f, SpriteEffects.None, 1f);
-            sb.Draw(spinningBlade, blade3Pos, null, Color.White, spikeRot, new Vector2(spinningBlade.Width / 2, spinningBlade.Height / 2), 1f, SpriteEffects.None, 1f);
+            sb.Draw(spikeBallShadow, blade3Pos, null, Color.White, spikeRot, new Vector2(spikeBallShadow.Width / 2, spikeBallShadow.Height / 2), 1f, SpriteEffects.None, 1f);
+            sb.Draw(spikeBall, blade3Pos, null, Color.White, spikeRot, new Vector2(spikeBall.Width / 2, spikeBall.Height / 2), 1f, SpriteEffects.None, 1f);
 
             sb.Draw(ScreenManager.logo, new Vector2(640, 125), null, Color.White, 0, new Vector2(ScreenManager.logo.Width / 2, ScreenManager.logo.Height / 2), 1.1f, SpriteEffects.None, 1f);
             

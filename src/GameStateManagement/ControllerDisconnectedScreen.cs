@@ -93,11 +93,11 @@ namespace TestChamber.GameStateManagement
             #region Draw Rectangle
             // The band grows with the transition alpha from 0 to 145 pixels tall, eased in.
             int rectHeight = (int)Cubic.EaseIn(TransitionAlpha, 0, 145f, 255);
-            int height = (int)(rectHeight / 2f);
-            int bonusY = (int)messageOrigin1.Y + 60;
+            int halfRectHeight = (int)(rectHeight / 2f);
+            int centerY = (int)messageOrigin1.Y + 60;
             // Centred vertically on 60 pixels below the first line and 1280 wide, the full width
             // of the layout.
-            Rectangle rect = new Rectangle(0, bonusY - height, 1280, rectHeight);
+            Rectangle rect = new Rectangle(0, centerY - halfRectHeight, 1280, rectHeight);
             #endregion
 
             spriteBatch.Begin();

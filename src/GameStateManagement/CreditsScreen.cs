@@ -122,10 +122,9 @@ namespace TestChamber.GameStateManagement
             // centre line.
             float x = 655f;
             float center = 625f;
-            // Despite the names, "big" (0.4) is smaller than "normal" (0.45); job titles use the
-            // smaller scale.
+            // Job titles and the copyright line use the small scale.
             float normal = 0.45f;
-            float big = 0.4f;
+            float small = 0.4f;
             spritebatch.Begin();
             
             // Fills the full 1280x720 area with black before drawing the text.
@@ -143,19 +142,19 @@ namespace TestChamber.GameStateManagement
             
             // Job titles are right-aligned on 625 by subtracting their full scaled width, and sit
             // 4 pixels lower than their names so the smaller text lines up.
-            spritebatch.DrawString(font, leadJob, new Vector2(center - font.MeasureString(leadJob).X * big, 769 + yMod), new Color(217, 217, 217), 0, Vector2.Zero, big, SpriteEffects.None, 1);
+            spritebatch.DrawString(font, leadJob, new Vector2(center - font.MeasureString(leadJob).X * small, 769 + yMod), new Color(217, 217, 217), 0, Vector2.Zero, small, SpriteEffects.None, 1);
             spritebatch.DrawString(font, leadName, new Vector2(x, 765 + yMod), new Color(217, 217, 217), 0, Vector2.Zero, normal, SpriteEffects.None, 1);
 
-            spritebatch.DrawString(font, programmerJob, new Vector2(center - font.MeasureString(programmerJob).X * big, 804 + yMod), new Color(217, 217, 217), 0, Vector2.Zero, big, SpriteEffects.None, 1);
+            spritebatch.DrawString(font, programmerJob, new Vector2(center - font.MeasureString(programmerJob).X * small, 804 + yMod), new Color(217, 217, 217), 0, Vector2.Zero, small, SpriteEffects.None, 1);
             spritebatch.DrawString(font, programmerName, new Vector2(x, 800 + yMod), new Color(217, 217, 217), 0, Vector2.Zero, normal, SpriteEffects.None, 1);
 
-            spritebatch.DrawString(font, artistJob, new Vector2(center - font.MeasureString(artistJob).X * big, 839 + yMod), new Color(217, 217, 217), 0, Vector2.Zero, big, SpriteEffects.None, 1);
+            spritebatch.DrawString(font, artistJob, new Vector2(center - font.MeasureString(artistJob).X * small, 839 + yMod), new Color(217, 217, 217), 0, Vector2.Zero, small, SpriteEffects.None, 1);
             spritebatch.DrawString(font, artistName, new Vector2(x, 835 + yMod), new Color(217, 217, 217), 0, Vector2.Zero, normal, SpriteEffects.None, 1);
 
-            spritebatch.DrawString(font, composerJob, new Vector2(center - font.MeasureString(composerJob).X * big, 874 + yMod), new Color(217, 217, 217), 0, Vector2.Zero, big, SpriteEffects.None, 1);
+            spritebatch.DrawString(font, composerJob, new Vector2(center - font.MeasureString(composerJob).X * small, 874 + yMod), new Color(217, 217, 217), 0, Vector2.Zero, small, SpriteEffects.None, 1);
             spritebatch.DrawString(font, composerName, new Vector2(x, 870 + yMod), new Color(217, 217, 217), 0, Vector2.Zero, normal, SpriteEffects.None, 1);
 
-            spritebatch.DrawString(font, designerJob, new Vector2(center - font.MeasureString(designerJob).X * big, 909 + yMod), new Color(217, 217, 217), 0, Vector2.Zero, big, SpriteEffects.None, 1);
+            spritebatch.DrawString(font, designerJob, new Vector2(center - font.MeasureString(designerJob).X * small, 909 + yMod), new Color(217, 217, 217), 0, Vector2.Zero, small, SpriteEffects.None, 1);
             spritebatch.DrawString(font, designerName, new Vector2(x, 905 + yMod), new Color(217, 217, 217), 0, Vector2.Zero, normal, SpriteEffects.None, 1);
 
             spritebatch.DrawString(font, testers, new Vector2(640 - font.MeasureString(testers).X * normal / 2, 1000 + yMod), new Color(217, 217, 217), 0, Vector2.Zero, normal, SpriteEffects.None, 1);
@@ -175,7 +174,7 @@ namespace TestChamber.GameStateManagement
             
             spritebatch.DrawString(font, specialThanks, new Vector2(640 - font.MeasureString(specialThanks).X * normal / 2, 1500 + yMod), new Color(217, 217, 217), 0, Vector2.Zero, normal, SpriteEffects.None, 1);
             spritebatch.DrawString(font, thanks, new Vector2(640 - font.MeasureString(thanks).X * normal / 2, 1739 + yMod), new Color(217, 217, 217), 0, Vector2.Zero, normal, SpriteEffects.None, 1);
-            spritebatch.DrawString(font, copyright, new Vector2(640 - font.MeasureString(copyright).X * big / 2, 1850 + yMod), new Color(217, 217, 217), 0, Vector2.Zero, big, SpriteEffects.None, 1);
+            spritebatch.DrawString(font, copyright, new Vector2(640 - font.MeasureString(copyright).X * small / 2, 1850 + yMod), new Color(217, 217, 217), 0, Vector2.Zero, small, SpriteEffects.None, 1);
 
 
             spritebatch.End();

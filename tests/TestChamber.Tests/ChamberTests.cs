@@ -13,7 +13,7 @@ using static TestChamber.Tests.TestGame;
 namespace TestChamber.Tests
 {
     /// <summary>
-    /// One test for each chamber job, played on the shipped chambers with the keyboard.
+    /// One test for each thing a chamber does, played on the shipped chambers with the keyboard.
     /// </summary>
     public class ChamberTests
     {

@@ -10,7 +10,7 @@ using static TestChamber.Tests.TestGame;
 namespace TestChamber.Tests
 {
     /// <summary>
-    /// One test for each menu job: start, main menu, new game, options, leaderboard, credits and
+    /// One test for each thing the menus do: start, main menu, new game, options, leaderboard, credits and
     /// the storage popup.
     /// </summary>
     public class MenuTests

@@ -17,7 +17,7 @@ using static TestChamber.Tests.TestGame;
 namespace TestChamber.Tests
 {
     /// <summary>
-    /// The rules the jobs rest on, each checked through the game's own code.
+    /// The rules the game rests on, each checked through the game's own code.
     /// </summary>
     public class RulesTests
     {
