@@ -54,8 +54,8 @@ namespace TestChamber.GameStateManagement
 
             elapsedTime += (float)gameTime.ElapsedGameTime.TotalSeconds;
 
-            // Removing this screen and adding the Press Start screen happen together, so the handoff occurs
-            // once the wait is up.
+            // Removing this screen and adding the Press Start screen happen together, so the
+            // handoff occurs once the wait is up.
             if (elapsedTime >= TotalWaitTime)
             {
                 ScreenManager.RemoveScreen(this);

@@ -10,8 +10,8 @@ using static TestChamber.Tests.TestGame;
 namespace TestChamber.Tests
 {
     /// <summary>
-    /// One test for each thing the menus do: start, main menu, new game, options, leaderboard, credits and
-    /// the storage popup.
+    /// One test for each thing the menus do: start, main menu, new game, options, leaderboard,
+    /// credits and the storage popup.
     /// </summary>
     public class MenuTests
     {
