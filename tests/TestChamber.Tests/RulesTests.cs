@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using FarseerGames.FarseerPhysics;
 using FarseerGames.FarseerPhysics.Factories;
 using Microsoft.Xna.Framework;
@@ -411,6 +412,9 @@ namespace TestChamber.Tests
             var worker = (BackgroundWorker)typeof(NameInputScreen).GetField("worker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
             worker.DoWork -= (DoWorkEventHandler)Delegate.CreateDelegate(typeof(DoWorkEventHandler), box, "bw_DoWork");
             worker.DoWork += (s, e) => e.Cancel = true;
+            // Added after the screen's own handler, so it is set once the error state is.
+            var uploadDone = new ManualResetEventSlim();
+            worker.RunWorkerCompleted += (s, e) => uploadDone.Set();
 
             // A click on "upload" and Enter in the same frame.
             var input = new InputState();
@@ -418,6 +422,7 @@ namespace TestChamber.Tests
             input.CurrentKeyboardStates[0] = new KeyboardState(Keys.Enter);
             box.HandleInput(input);
             Seconds(0.5);
+            Assert.True(uploadDone.Wait(TimeSpan.FromSeconds(5)));
             Assert.Same(box, TopScreen);
             Press(Keys.Escape);
             Seconds(0.5);
